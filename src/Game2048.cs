@@ -186,7 +186,7 @@ public class Game2048 : MonoBehaviour {
 		if (sliderX != null)
 		{
 			// Maps the slider step onto a 1..8 size. Step 8 gives 4, and step 4 gives 8.
-			// EnterState writes size+4, which round-trips for sizes 1 to 4.
+			// The mapping is its own inverse, so EnterState writes the step with it too.
 			int curr = (sliderX.quantizationValue + 4 - 1) % 8 + 1;
 			if (curr != width)
 			{
@@ -473,8 +473,8 @@ public class Game2048 : MonoBehaviour {
 			if (sliderX != null && sliderY != null)
 			{
 				// Inverse of the slider-to-size mapping, restoring the last played size.
-				sliderX.SetQuantizationValue(PlayerPrefs.GetInt("RecordWidth", 4) + 8 - 4);
-				sliderY.SetQuantizationValue(PlayerPrefs.GetInt("RecordHeight", 4) + 8 - 4);
+				sliderX.SetQuantizationValue((PlayerPrefs.GetInt("RecordWidth", 4) + 4 - 1) % 8 + 1);
+				sliderY.SetQuantizationValue((PlayerPrefs.GetInt("RecordHeight", 4) + 4 - 1) % 8 + 1);
 				
 				GetWidthFromSlider();
 				GetHeightFromSlider();
@@ -1194,6 +1194,13 @@ public class Game2048 : MonoBehaviour {
 					width = _width;
 					height = _height;
 					
+					// The sliders set the size every frame, so they are put on the typed size.
+					if (sliderX != null && sliderY != null)
+					{
+						sliderX.SetQuantizationValue((width + 4 - 1) % 8 + 1);
+						sliderY.SetQuantizationValue((height + 4 - 1) % 8 + 1);
+					}
+					
 					ResetMap();
 					return;
 				}
@@ -1217,10 +1224,11 @@ public class Game2048 : MonoBehaviour {
 			
 			if (elementMap != null)
 			{
-				for (int y = 0; y < height; y++)
+				// Drawn at the board's own size, which the sliders may have changed since.
+				for (int y = 0; y < elementMap.GetLength(1); y++)
 				{
 					GUILayout.BeginHorizontal();
-					for (int x = 0; x < width; x++)
+					for (int x = 0; x < elementMap.GetLength(0); x++)
 					{
 						Element2048 curr = elementMap[x, y];
 						

@@ -37,7 +37,7 @@ public class Program
 		return game;
 	}
 	
-	static void Frames(float seconds)
+	public static void Frames(float seconds)
 	{
 		for (float t = 0; t < seconds; t += Time.deltaTime)
 		{

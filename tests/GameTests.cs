@@ -44,14 +44,6 @@ public class GameTests : IDisposable
 		heard.Add(eventID + " " + paramBool + (paramString == null ? "" : " " + paramString));
 	}
 	
-	static void Frames(float seconds)
-	{
-		for (float t = 0; t < seconds; t += Time.deltaTime)
-		{
-			PlayerLoop.RunFrame();
-		}
-	}
-	
 	static void Key(KeyCode key)
 	{
 		Input.keysUp.Add(key);
@@ -127,7 +119,7 @@ public class GameTests : IDisposable
 	{
 		Play("0~~~0~~~0~~~0~~~");
 		Key(KeyCode.LeftArrow);
-		Frames(0.5f);
+		Program.Frames(0.5f);
 		Overlay();
 		Assert.Contains("Sound2 True", heard);
 		Assert.Contains("SetCurrScore True 8", heard);
@@ -206,7 +198,7 @@ public class GameTests : IDisposable
 		Assert.False(PlayerPrefs.HasKey("GameRecord4x4"));
 		
 		heard.Clear();
-		Frames(5.1f);
+		Program.Frames(5.1f);
 		Assert.Contains("Activate-PanelSetting True", heard);
 		Assert.Contains("Enable-Continue False", heard);
 	}
@@ -221,7 +213,7 @@ public class GameTests : IDisposable
 		PlayerLoop.Send("OnApplicationFocus", false);
 		Assert.Equal("~~~~~~~~~~~~0~~~", PlayerPrefs.GetString("GameRecord4x4", null));
 		
-		Frames(0.5f);
+		Program.Frames(0.5f);
 		string record = Record("4x4");
 		Assert.Equal(2, Tiles(record));
 		Assert.Equal("Enable-Continue True", heard[heard.Count - 1]);
@@ -306,7 +298,7 @@ public class GameTests : IDisposable
 		Assert.Equal(-20f, Camera.main.transform.position.z);
 		
 		Key(KeyCode.LeftArrow);
-		Frames(0.5f);
+		Program.Frames(0.5f);
 		Assert.Equal(2, TileObjects().Count);
 		Assert.Equal("4096", TileAt(-6, 6).GetComponentInChildren<TextMesh>().text);
 		Assert.Equal("8192", game.targetDisplay.GetChild(0).gameObject.GetComponentInChildren<TextMesh>().text);
@@ -315,7 +307,7 @@ public class GameTests : IDisposable
 		// The tile that lands shakes; no other does.
 		Play("k~~~~~~~~~~~~~~~");
 		Key(KeyCode.RightArrow);
-		Frames(0.5f);
+		Program.Frames(0.5f);
 		Assert.Equal(1, TileAt(6, 6).GetComponent<ShakeCounter>().shakes);
 		Assert.Equal(0, template.shakes);
 	}

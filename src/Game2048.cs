@@ -85,7 +85,7 @@ public class Game2048 : MonoBehaviour {
 	public float gridSize = 4f;
 	
 	[Range(0, 15)]
-	float tiltValue;
+	public float tiltValue;
 	
 	public Slider3D sliderX;
 	public Slider3D sliderY;
@@ -423,9 +423,16 @@ public class Game2048 : MonoBehaviour {
 		string highscoreName = "Highscore" + currWidth + "x" + currHeight;
 		
 		// The default is the current score, and the max keeps the stored best. This is written
-		// every frame under the key for the size currently set on the sliders.
-		highScore = PlayerPrefs.GetInt(highscoreName, score);
-		highScore = Mathf.Max(highScore, score);
+		// every frame under the key for the size currently set on the sliders. On the settings
+		// screen they may choose another size, so the last game's score counts only in a game.
+		int currScore = score;
+		if (currState == Game2048State.SETTING)
+		{
+			currScore = 0;
+		}
+		
+		highScore = PlayerPrefs.GetInt(highscoreName, currScore);
+		highScore = Mathf.Max(highScore, currScore);
 		
 		PlayerPrefs.SetInt(highscoreName, highScore);
 		
@@ -1202,6 +1209,7 @@ public class Game2048 : MonoBehaviour {
 					}
 					
 					ResetMap();
+					GUILayout.EndHorizontal();
 					return;
 				}
 			}

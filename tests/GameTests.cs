@@ -256,18 +256,20 @@ public class GameTests : IDisposable
 		Overlay();
 		Assert.Contains("SetHighscore True 4", heard);
 		
-		Program.Click("Game2048-Start");
-		PlayerLoop.RunFrame();
-		heard.Clear();
-		Overlay();
-		Assert.Equal(new string[] { "SetHighscore True 4", "SetCurrScore True 0" }, heard);
-		
+		// Another size chosen after the game does not get its score.
 		Program.Click("Game2048-Reset");
 		game.sliderX.SetQuantizationValue(1);
 		PlayerLoop.RunFrame();
 		heard.Clear();
 		Overlay();
-		Assert.Equal("SetHighscore True 0", heard[0]);
+		Assert.Equal(new string[] { "SetHighscore True 0", "SetCurrScore True 4" }, heard);
+		
+		game.sliderX.SetQuantizationValue(8);
+		Program.Click("Game2048-Start");
+		PlayerLoop.RunFrame();
+		heard.Clear();
+		Overlay();
+		Assert.Equal(new string[] { "SetHighscore True 4", "SetCurrScore True 0" }, heard);
 	}
 	
 	// The tile objects under the game; each has a child with its value.

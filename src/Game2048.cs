@@ -394,7 +394,7 @@ public class Game2048 : MonoBehaviour {
 		{
 			Camera.main.transform.position = (max + min) / 2f;
 			// The camera backs off five units per cell of the longer side so larger boards fit.
-			Camera.main.transform.Translate(Vector3.back * (float)Mathf.Max(width, height) * 5f);
+			Camera.main.transform.Translate(Vector3.back * Mathf.Max(width, height) * 5f);
 		}
 	}
 
@@ -1039,7 +1039,7 @@ public class Game2048 : MonoBehaviour {
 	int CalcScore(int mergeTime)
 	{
 		// Tile value is scorePerElement raised to mergeTime+1. With 2, merge count 3 gives 16.
-		return (int)Mathf.Pow((float)scorePerElement, (float)(mergeTime + 1));
+		return (int)Mathf.Pow(scorePerElement, mergeTime + 1);
 	}
 	
 	/// <summary>

@@ -781,7 +781,7 @@ public class Game2048 : MonoBehaviour {
 			{
 				for (int x = moveX > 0 ? width - 1 : 0; moveX > 0 ? x > 0 : x < width + moveX; x = x - moveX)
 				{
-					for (int check = moveX > 0 ? x - moveX : x - moveX; moveX > 0 ? check >= 0 : check < width; check = check - moveX)
+					for (int check = x - moveX; moveX > 0 ? check >= 0 : check < width; check = check - moveX)
 					{
 						if (elementMap[check, y] != null)
 						{
@@ -841,7 +841,7 @@ public class Game2048 : MonoBehaviour {
 			{
 				for (int y = moveY > 0 ? height - 1 : 0; moveY > 0 ? y > 0 : y < height + moveY; y = y - moveY)
 				{
-					for (int check = moveY > 0 ? y - moveY : y - moveY; moveY > 0 ? check >= 0 : check < height; check = check - moveY)
+					for (int check = y - moveY; moveY > 0 ? check >= 0 : check < height; check = check - moveY)
 					{
 						if (elementMap[x, check] != null)
 						{

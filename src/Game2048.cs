@@ -349,7 +349,6 @@ public class Game2048 : MonoBehaviour {
 		}
 		
 		// Old tiles are deleted before the array is replaced so their objects do not linger.
-		elementMap = null;
 		elementMap = new Element2048[width, height];
 		
 		elementCount = 0;
@@ -441,25 +440,13 @@ public class Game2048 : MonoBehaviour {
 	
 	void CheckShowContinue()
 	{
-		bool canLoad = false;
-		
-		if (!CheckCanLoad())
-		{
-		}
-		else
-		{
-			canLoad = true;
-		}
-		
 		object objRef = null;
-		SS.EventManager.Broadcast("Enable-Continue", this, canLoad, null, ref objRef);
+		SS.EventManager.Broadcast("Enable-Continue", this, CheckCanLoad(), null, ref objRef);
 	}
 	
 	bool CanEnterState(Game2048State nextState)
 	{
-		bool ret = true;
-		
-		return ret;
+		return true;
 	}
 	
 	void RandomSpawn(int x, int y)

@@ -250,24 +250,24 @@ public class Game2048 : MonoBehaviour {
 			
 			GameObject last = elementArray[elementArray.Length - 1];
 			
-			GameObject test = Instantiate(last) as GameObject;
+			GameObject template = Instantiate(last) as GameObject;
 			
-			test.transform.parent = last.transform.parent;
-			test.name = mergeTime.ToString();
+			template.transform.parent = last.transform.parent;
+			template.name = mergeTime.ToString();
 			
-			test.SetActive(true);
+			template.SetActive(true);
 			
-			TextMesh tm = test.GetComponentInChildren<TextMesh>();
+			TextMesh tm = template.GetComponentInChildren<TextMesh>();
 			if (tm != null)
 			{
 				tm.text = CalcScore(mergeTime).ToString();
 			}
 			
-			test.SetActive(false);
+			template.SetActive(false);
 			
-			elementTemplate.Add(mergeTime, test);
+			elementTemplate.Add(mergeTime, template);
 			
-			return test;
+			return template;
 		}
 		
 		// Fallback when no prefab is set at all.
